@@ -77,7 +77,7 @@ namespace Launcher
           // Пытаемся установить соединение с сервером, иначе сбрасываем клиента и ждем секунду, а затем пробуем еще раз
           try
           {
-            client.Connect("203.0.113.10", 1100);
+            client.Connect(Properties.Settings.Default.LauncherServerAddress, Properties.Settings.Default.LauncherServerPort);
           }
           catch (SocketException)
           {
@@ -246,7 +246,7 @@ namespace Launcher
         }
 
         // Настраиваем информация для запуска игры
-        ProcessStartInfo startupInfo = new ProcessStartInfo("IgProject/" + ComboBoxLoginServer.Text + "/" + startupData[0], startupData[1]);
+        ProcessStartInfo startupInfo = new ProcessStartInfo(Path.GetFullPath("IgProject/" + ComboBoxLoginServer.Text + "/" + startupData[0]), startupData[1]);
         startupInfo.UseShellExecute = false;
 
         // Запускаем игру и закрываем лаунчер, если во время старта игры произошла ошибка, выводим ошибку, делаем интерфейс доступным
@@ -836,6 +836,8 @@ namespace Launcher
     #region ComboBoxSettingsLanguage_SelectedIndexChanged
     private static void ComboBoxSettingsLanguage_SelectedIndexChanged(object sender, EventArgs e)
     {
+      if (ComboBoxSettingsLanguage.SelectedIndex == -1)
+        return;
       Properties.Settings.Default.LauncherLanguage = ComboBoxSettingsLanguage.SelectedValue.ToString();
       Properties.Settings.Default.Save();
     }
@@ -1048,6 +1050,9 @@ namespace Launcher
       // Индикация процесса обнаружения обновлений и получения информации
       LabelMainStatus.Text = Strings.GettingInformationAboutVersionAndServersEllipsis;
       TabControlMain.Enabled = false;
+
+      // Создаем окно формы до запроса: ответ сервера передается форме через BeginInvoke
+      IntPtr FormMainHandle = FormMain.Handle;
 
       // Передаем запрос на проверку обновлений и получение списка серверов
       NetworkRequest(0 + "\x01" + "6", new NetworkDelegate(NetworkRequestOnVersionAndServersResponse));
