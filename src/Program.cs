@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -102,6 +103,8 @@ namespace Launcher
           int recv_bytes = 0;
           string response = "";
           bool failed = false;
+          // Все принятые байты: \n\n и символы UTF-8 могут прийти разорванными между двумя приемами
+          MemoryStream recv_stream = new MemoryStream();
 
           // Получаем байты с сервера до тех пор, пока не получим \n\n, иначе сбрасываем сокет и клиента и ждем секунду, а затем пробуем еще раз
           while (true)
@@ -119,19 +122,20 @@ namespace Launcher
               failed = true;
               break;
             }
-            if (received < 2)
+            if (received < 1)
             {
               client_socket.Close();
               failed = true;
               break;
             }
             recv_bytes += received;
-            if (bytes[received - 1] == '\n' && bytes[received - 2] == '\n')
+            recv_stream.Write(bytes, 0, received);
+            byte[] recv_all = recv_stream.GetBuffer();
+            if (recv_bytes >= 2 && recv_all[recv_bytes - 1] == '\n' && recv_all[recv_bytes - 2] == '\n')
             {
-              response += Encoding.UTF8.GetString(bytes, 0, received - 2);
+              response = Encoding.UTF8.GetString(recv_all, 0, recv_bytes - 2);
               break;
             }
-            response += Encoding.UTF8.GetString(bytes, 0, received);
           }
 
           if (failed)
@@ -699,7 +703,8 @@ namespace Launcher
     #region TextBoxLoginPassword_TextChanged
     private static void TextBoxLoginPassword_TextChanged(object sender, EventArgs e)
     {
-      Properties.Settings.Default.Password = TextBoxLoginPassword.Text;
+      // Пароль хранится в настройках зашифрованным для текущего пользователя
+      Properties.Settings.Default.Password = Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(TextBoxLoginPassword.Text), null, DataProtectionScope.CurrentUser));
       Properties.Settings.Default.Save();
       if (TextBoxLoginLogin.Text.Length < 4 || TextBoxLoginPassword.Text.Length < 4)
       {
@@ -1043,7 +1048,15 @@ namespace Launcher
         Thread.CurrentThread.CurrentCulture.Name;
 
       TextBoxLoginLogin.Text = Properties.Settings.Default.Login;
-      TextBoxLoginPassword.Text = Properties.Settings.Default.Password;
+      // Пароль в настройках зашифрован; пустой или сохраненный прежде в открытом виде берется как есть и при этом шифруется
+      try
+      {
+        TextBoxLoginPassword.Text = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(Properties.Settings.Default.Password), null, DataProtectionScope.CurrentUser));
+      }
+      catch (Exception e) when (e is FormatException || e is CryptographicException)
+      {
+        TextBoxLoginPassword.Text = Properties.Settings.Default.Password;
+      }
 
       ///////////////////// Конец создания формы и всех элементов формы /////////////////////
 

@@ -226,6 +226,28 @@ namespace Launcher.Tests
     }
 
     [Fact]
+    public void StartReadsAnAnswerThatComesInParts()
+    {
+      // Ответ приходит тремя кусками: первый рвет символ UTF-8 имени сервера, последний - \n\n
+      TcpListener listener = new TcpListener(IPAddress.Loopback, Port);
+      listener.Start();
+      StartLauncher();
+      byte[] answer = Encoding.UTF8.GetBytes("0\u0001Альфа\u0003Default\u0003Default\n\n");
+      using (Socket client = listener.AcceptSocket())
+      {
+        client.Receive(new byte[100]);
+        client.Send(answer, 0, 3, SocketFlags.None);
+        Thread.Sleep(200);
+        client.Send(answer, 3, answer.Length - 4, SocketFlags.None);
+        Thread.Sleep(200);
+        client.Send(answer, answer.Length - 1, 1, SocketFlags.None);
+      }
+      listener.Stop();
+      WaitForServers();
+      Assert.Equal(new object[] { "Альфа" }, Items("ComboBoxLoginServer"));
+    }
+
+    [Fact]
     public void RegisterSucceedsThenTheLoginIsTakenThenTheLimitIsReached()
     {
       StartServer("--limit 1");
@@ -326,6 +348,8 @@ namespace Launcher.Tests
       Ui(() => Control<ComboBox>("ComboBoxLoginInterface").SelectedIndex = 1);
       Restart();
       WaitForServers();
+      // Пароль сохранен не в открытом виде
+      Assert.NotEqual("pass", Settings["Password"]);
       Assert.Equal(new[] { "user", "pass", "Beta", "de", "dark" }, Ui(() => new[] { Control<TextBox>("TextBoxLoginLogin").Text, Control<TextBox>("TextBoxLoginPassword").Text, Selected("ComboBoxLoginServer"), Selected("ComboBoxLoginLanguage"), Selected("ComboBoxLoginInterface") }));
     }
 
