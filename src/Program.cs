@@ -401,7 +401,7 @@ namespace Launcher
     /// Обработчик результата проверки файлов
     /// </summary>
     /// <param name="GameFilesInfoToDownloadList"></param>
-    private static void СheckingFilesOnEnd(List<GameFileInfo> GameFilesInfoToDownloadList)
+    private static void CheckingFilesOnEnd(List<GameFileInfo> GameFilesInfoToDownloadList)
     {
       // Если скачивать файлы не нужно
       if (GameFilesInfoToDownloadList.Count == 0)
@@ -423,7 +423,7 @@ namespace Launcher
     /// <summary>
     /// Запуск параллельного потока для сверки списка файлов
     /// </summary>
-    private static void СheckingFilesThread(Object obj)
+    private static void CheckingFilesThread(Object obj)
     {
       // Объект, который нам передали
       List<GameFileInfo> GameFilesInfoList = (List<GameFileInfo>)obj;
@@ -474,7 +474,7 @@ namespace Launcher
       // Запускаем обработчик результата проверки файлов
       FormMain.BeginInvoke((Action)delegate
       {
-        СheckingFilesOnEnd(GameFilesInfoToDownloadList);
+        CheckingFilesOnEnd(GameFilesInfoToDownloadList);
       });
     }
 
@@ -538,7 +538,7 @@ namespace Launcher
         LabelMainStatus.Text = Strings.CheckingGameFilesEllipsis;
 
         // Создаем поток для сверки
-        Thread thread = new Thread(new ParameterizedThreadStart(СheckingFilesThread));
+        Thread thread = new Thread(new ParameterizedThreadStart(CheckingFilesThread));
         thread.IsBackground = true;
         thread.Start(GameFilesInfoList);
 
