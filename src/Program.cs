@@ -302,7 +302,7 @@ namespace Launcher
         // Общий размер скаченныъ файлов
         double SumFilesSize = CurFilesSize + size;
         // Текущий процент скаченного
-        CurPercent = Math.Round((double)SumFilesSize * 100 / FullFilesSize, 2);
+        CurPercent = Math.Round(SumFilesSize * 100 / FullFilesSize, 2);
         // Текущая скорость
         CurSpeed = SumFilesSize - LastFilesSize;
 
