@@ -228,7 +228,7 @@ namespace Launcher.Tests
     [Fact]
     public void StartReadsAnAnswerThatComesInParts()
     {
-      // Ответ приходит тремя кусками: первый рвет символ UTF-8 имени сервера, последний - \n\n
+      // Ответ приходит тремя кусками: первый рвет символ UTF-8 имени сервера, последний - второй \n из \n\n
       TcpListener listener = new TcpListener(IPAddress.Loopback, Port);
       listener.Start();
       StartLauncher();
